@@ -1,0 +1,23 @@
+using System;
+using System.Windows.Input;
+
+namespace ZalveLia.Command
+{
+    public class CommandBase : ICommand
+    {
+        public event EventHandler CanExecuteChanged
+        {
+            add { }
+            remove { }
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public virtual void Execute(object parameter)
+        {
+        }
+    }
+}

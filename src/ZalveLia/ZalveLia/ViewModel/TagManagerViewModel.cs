@@ -1,0 +1,8 @@
+namespace ZalveLia.ViewModel
+{
+    enum inputMode {
+        group = 0,
+        tagAdd,
+        tagChange
+    }
+}
