@@ -44,7 +44,7 @@ namespace ZalveLia.UControl
         }
 
         public static readonly DependencyProperty isEditProperty = DependencyProperty.Register("isEdit", typeof(bool), typeof(TradeEditViewTags)
-                                                                         , new PropertyMetadata(null));
+                                                                         , new PropertyMetadata(false));
 
         public bool isEdit {
             get { return (bool)GetValue(isEditProperty); }

@@ -482,7 +482,7 @@ namespace ZalveLia.ViewModel {
                 AppMode = AppMode.Search;
 
                 SortOrderList = new ObservableCollection<SortOrderClass>() { new SortOrderClass(SortOrder.id, "ID順"), new SortOrderClass(SortOrder.DateAsc, "日付昇順"), new SortOrderClass(SortOrder.DateDesc, "日付降順"), new SortOrderClass(SortOrder.Latest20, "最新20件") };
-                SelectedOrder = SortOrder.id;
+                SelectedOrder = (SortOrder)(Properties.Settings.Default.DefaultSortOrder + 1); //起動時の並び順（SortOrderStart 0～2 が SortOrder 1～3）
 
                 StrongTagSelectListBlue = tagXMLManager.getGroupList();//タググループのセレクトリスト
                 StrongTagSelectListBlue.Insert(0, ""); //空要素を挿入
@@ -540,20 +540,20 @@ namespace ZalveLia.ViewModel {
                         OA.Element("profitFrom").Value, OA.Element("profitTo").Value,
                         OA.Element("tageqList").Elements().Select(s => s.Value).ToList());
                         if (bi.DateType.Equals(DateType.LASTWEEK)) {
-                            this.dateFrom = DateTime.Today.AddDays(-7 - (double)DateTime.Today.DayOfWeek);
-                            this.dateTo = DateTime.Today.AddDays(-1 - (double)DateTime.Today.DayOfWeek);
+                            dateFrom = DateTime.Today.AddDays(-7 - (double)DateTime.Today.DayOfWeek);
+                            dateTo = DateTime.Today.AddDays(-1 - (double)DateTime.Today.DayOfWeek);
                         } else if (bi.DateType.Equals(DateType.THISWEEK)) {
-                            this.dateFrom = DateTime.Today.AddDays(0 - (double)DateTime.Today.DayOfWeek);
-                            this.dateTo = DateTime.Today.AddDays(6 - (double)DateTime.Today.DayOfWeek);
+                            dateFrom = DateTime.Today.AddDays(0 - (double)DateTime.Today.DayOfWeek);
+                            dateTo = DateTime.Today.AddDays(6 - (double)DateTime.Today.DayOfWeek);
                         } else if (bi.DateType.Equals(DateType.LASTMONTH)) {
                             DateTime now = DateTime.Today;
-                            this.dateFrom = new DateTime(now.Year, now.Month, 1).AddMonths(-1);
-                            this.dateTo = new DateTime(now.Year, now.Month, 1).AddDays(-1);
+                            dateFrom = new DateTime(now.Year, now.Month, 1).AddMonths(-1);
+                            dateTo = new DateTime(now.Year, now.Month, 1).AddDays(-1);
                         } else if (bi.DateType.Equals(DateType.THISMONTH)) {
                             DateTime now = DateTime.Today;
-                            this.dateFrom = new DateTime(now.Year, now.Month, 1);
+                            dateFrom = new DateTime(now.Year, now.Month, 1);
 
-                            this.dateTo = new DateTime(now.Year, now.Month, 1).AddMonths(1).AddDays(-1);
+                            dateTo = new DateTime(now.Year, now.Month, 1).AddMonths(1).AddDays(-1);
 
                         } else {
                             dateFrom = bi.dateFrom;

@@ -848,6 +848,9 @@ namespace ZalveLia.ViewModel
 
         public void OpenImageAnotherWIndow(int IDX)
         {
+            // 設定した画像ビューアーで、このトレードの保存済み画像を開く
+            var imglist = new DirectoryInfo(datapath).GetFiles($"{EditTradeInfo.ID}_*.jpg").Select(f => f.Name).ToList();
+            imageProcessHandler.ImgOpen($"{datapath}/{EditTradeInfo.ID}_{IDX}.jpg", imglist);
         }
 
         public void DeleteImage(int IDX)

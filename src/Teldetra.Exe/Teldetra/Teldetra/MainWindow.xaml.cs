@@ -70,6 +70,8 @@ namespace ZalveLia
                 {
                     StartInit();
                 }
+                Properties.Settings.Default.appCount = appCount + 1;
+                Properties.Settings.Default.Save();
 
                 // ViewModel生成とDataContext設定
                 this.mainVM = new MainWindowVM();
@@ -90,6 +92,11 @@ namespace ZalveLia
                 System.Windows.Forms.MessageBox.Show(ex.Message + " " + ex.TargetSite);
                 Environment.Exit(-1);
             }
+        }
+
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            mainVM.ClosedWindowCommand.Execute(null);
         }
 
         /// <summary>

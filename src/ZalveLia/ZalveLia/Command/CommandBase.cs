@@ -11,7 +11,7 @@ namespace ZalveLia.Command
             remove { }
         }
 
-        public bool CanExecute(object parameter)
+        public virtual bool CanExecute(object parameter)
         {
             return true;
         }

@@ -16,6 +16,7 @@ namespace ZalveLia.ViewModel
     /// </summary>
     public enum SortOrder
     {
+        NONE = 0,
         id = 1,
         DateAsc = 2,
         DateDesc = 3,

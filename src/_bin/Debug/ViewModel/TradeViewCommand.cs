@@ -1,7 +1,6 @@
 using System;
 using ZalveLia.Command;
 using System.Windows;
-using ZalveLia.View;
 using ZalveLia.Resources;
 
 namespace ZalveLia.ViewModel
