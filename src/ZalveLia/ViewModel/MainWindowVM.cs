@@ -555,6 +555,9 @@ namespace ZalveLia.ViewModel {
 
                             dateTo = new DateTime(now.Year, now.Month, 1).AddMonths(1).AddDays(-1);
 
+                        } else if (bi.DateType.Equals(DateType.LASTYEAR)) {
+                            dateFrom = DateTime.Today.AddYears(-1).AddDays(1);
+                            dateTo = DateTime.Today;
                         } else {
                             dateFrom = bi.dateFrom;
                             dateTo = bi.dateTo;

@@ -664,7 +664,7 @@ namespace ZalveLia.ViewModel
             {
                 try
                 {
-                    if (TotalNum > 1)
+                    if (IsSearchViewMode && TotalNum > 1)
                     {
 
                         TradeXMLManager.deleteTrade(EditTradeInfo.ID);
@@ -704,7 +704,7 @@ namespace ZalveLia.ViewModel
                         TradeXMLManager.deleteTrade(EditTradeInfo.ID);
                         try
                         {
-                            if(SearchResults != null && SearchResults.Count > 0)
+                            if(IsSearchViewMode && SearchResults != null && SearchResults.Count > 0)
                             {
                                 SearchResults.RemoveAt(CurrentNum - 1);
                             }
