@@ -198,7 +198,7 @@ namespace ZalveLia.Util
                     new XElement("pips", tinfo.pips),
                     new XElement("lot", tinfo.lot),
                     new XElement("profit", tinfo.profit),
-                    new XElement("divideFlg", false),
+                    new XElement("divideFlg", tinfo.divideFlg),
                     new XElement("comment", tinfo.comment),
                     tagTagList,
                     tagdivTradeList
@@ -425,9 +425,9 @@ namespace ZalveLia.Util
                         equation = equation + "or";
                     else if (s == LogicalMark.NOT)
                     {
-                        if (i == 0)
+                        if (!equation.EndsWith(")"))
                         {
-                            equation = equation + "not";
+                            equation = equation + " not";
                         }
                         else
                         {
@@ -549,11 +549,11 @@ namespace ZalveLia.Util
                                     y
                                 )
                                 ).ToList();
-                            if (selectTrades.Where(t => TagCheck(t, new List<string>() { pair })).ToList() != null)
+                            if (selectFilterdTrades.Where(t => TagCheck(t, new List<string>() { pair })).Count() > 0)
                             {
                                 return true;
                             }
-                            return true;
+                            continue;
                         }
                         return true;
                     }

@@ -34,7 +34,7 @@ namespace ZalveLia.Util
                     {
                         foreach (var oldDTL in oldTrade.Element("divTradeList").Elements())
                         {
-                            int dTLId = 0;
+                            int dTLId = oldDTL.ElementsBeforeSelf().Count();
                             var newDTLslm = new XElement("divTrade",
                                 new XElement("id", dTLId),
                                 new XElement("date", DateTime.MinValue),
@@ -43,11 +43,11 @@ namespace ZalveLia.Util
                                 new XElement("profit", noVal)
                             );
                             XElement DTLElm;
-                            if (oldDTL.Element("pips").Equals(noVal)
+                            if (oldDTL.Element("pips").Value.Equals(noVal)
                                 &&
-                                oldDTL.Element("lot").Equals(noVal)
+                                oldDTL.Element("lot").Value.Equals(noVal)
                                 &&
-                                oldDTL.Element("profit").Equals(noVal))
+                                oldDTL.Element("profit").Value.Equals(noVal))
                             {
                                 DTLElm = newDTLslm;
                             }

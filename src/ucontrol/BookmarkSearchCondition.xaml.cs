@@ -344,8 +344,8 @@ namespace ZalveLia.UControl
 
                 if (DateTypeChange.Equals(DateType.ANYDAY))
                 {
-                    DateFrom = DateFromPicker.SelectedDate.Value.ToString("yyyy/MM/dd");
-                    DateTo = DateToPicker.SelectedDate.Value.ToString("yyyy/MM/dd");
+                    DateFrom = DateFromPicker.SelectedDate?.ToString("yyyy/MM/dd") ?? DateFrom;
+                    DateTo = DateToPicker.SelectedDate?.ToString("yyyy/MM/dd") ?? DateTo;
                 }
 
                 PipsFrom = PipsFromTBox.Text;
@@ -408,17 +408,17 @@ namespace ZalveLia.UControl
             set { SetValue(OpenTagSettingWindowCommandProperty, value); }
         }
 
-        public static readonly DependencyProperty OpanTagSettingWindowParamProperty =
+        public static readonly DependencyProperty OpenTagSettingWindowParamProperty =
             DependencyProperty.Register(
-                "OpanTagSettingWindowParam",
+                "OpenTagSettingWindowParam",
                 typeof(string),
                 typeof(BookmarkSearchCondition),
                 new PropertyMetadata(null, new PropertyChangedCallback(OpanTagSettingWindowParamChanged)));
 
         public string OpenTagSettingWindowParam
         {
-            get { return (string)GetValue(OpanTagSettingWindowParamProperty); }
-            set { SetValue(OpanTagSettingWindowParamProperty, value); }
+            get { return (string)GetValue(OpenTagSettingWindowParamProperty); }
+            set { SetValue(OpenTagSettingWindowParamProperty, value); }
         }
 
         private static void OpanTagSettingWindowParamChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)

@@ -60,6 +60,8 @@ namespace Teldetra.Tests
                 new ImportTradeInfo(0, new DateTime(2023, 4, 3), 10, 1, 1000, 1, "USDJPY"),
                 new ImportTradeInfo(1, new DateTime(2023, 4, 1), -5, 2, -1000, 1, "USDJPY"),
                 new ImportTradeInfo(2, new DateTime(2023, 4, 2), 7, 1, 700, 1, "USDJPY"),
+                new ImportTradeInfo(3, new DateTime(2023, 4, 5), 4, 1, 400, 1, "EURJPY"),
+                new ImportTradeInfo(4, new DateTime(2023, 4, 4), 2, 1, 200, 1, "EURJPY"),
             };
             ImportFromCsvVM vm = ImportWith(rows);
             rows[0].IsChecked = true;
@@ -80,6 +82,16 @@ namespace Teldetra.Tests
             Assert.Equal(new[] { 0, 1 }, trade.TradeScoreList.Select(s => s.ID).OrderBy(i => i));
             Assert.Equal(1, vm.RecordCount);
             Assert.DoesNotContain(vm.ImportTradeScoreTmp, s => s.isValidTrade);
+
+            // 作業用の一覧に残したトレードだけが、次の分割トレードの集計になる
+            rows[2].IsChecked = rows[3].IsChecked = rows[4].IsChecked = true;
+            vm.SelectDivideTradeCommand.Execute(null);
+            vm.ImportTradeScoreTmp.Single(s => s.ID == 4).IsChecked = false;
+            vm.SelectDivideImportCommand.Execute(null);
+            Assert.Equal(2, vm.ImportTradeInfoList.Count);
+            Assert.Equal(new DateTime(2023, 4, 4), vm.TradeScoreSummary.DateFrom);
+            Assert.Equal(2, vm.TradeScoreSummary.Pips);
+            Assert.Equal("EURJPY", vm.TradeScoreSummary.Pair);
         }
 
         [Fact]
@@ -96,6 +108,7 @@ namespace Teldetra.Tests
             TradeXMLManager.addTrade(new TradeInfo(TradeXMLManager.tradeMaxCount(), scores, "", new List<string> { "USDJPY" }));
 
             Assert.True(TradeXMLManager.ContainTrade(new DateTime(2023, 4, 1), -5, 2, -1000, "USDJPY"));
+            Assert.False(TradeXMLManager.ContainTrade(new DateTime(2023, 4, 1), -5, 2, -1000, "EURJPY"));
             Assert.True(TradeXMLManager.ContainTrade(new DateTime(2023, 4, 3), 10, 1, 1000));
             Assert.False(TradeXMLManager.ContainTrade(new DateTime(2023, 4, 1), -5, 2, -999));
             Assert.False(TradeXMLManager.ContainTrade(new DateTime(2023, 4, 2), -5, 2, -1000));

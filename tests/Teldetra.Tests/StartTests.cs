@@ -44,19 +44,39 @@ namespace Teldetra.Tests
                     new XElement("id", 1), new XElement("date", new DateTime(2022, 5, 10)),
                     new XElement("pips", 12.5), new XElement("lot", 2), new XElement("profit", 2500),
                     new XElement("divideFlg", "false"), new XElement("comment", "旧形式"),
-                    new XElement("taglist", new XElement("tag", "EURJPY"))))).Save(dataPath + "/tradelists_divide.xml");
+                    new XElement("taglist", new XElement("tag", "EURJPY"))),
+                new XElement("trade",
+                    new XElement("id", 2), new XElement("date", new DateTime(2022, 6, 1)),
+                    new XElement("pips", 15), new XElement("lot", 3), new XElement("profit", 1500),
+                    new XElement("divideFlg", "true"), new XElement("comment", "分割"), new XElement("taglist"),
+                    new XElement("divTradeList",
+                        OldEntry(0, new DateTime(2022, 6, 1), 10, 1, 1000), OldEntry(1, new DateTime(2022, 6, 2), 5, 2, 500),
+                        OldEntry(2, new DateTime(2022, 6, 1), -10, -10, -10), OldEntry(3, new DateTime(2022, 6, 1), -10, -10, -10))))).Save(dataPath + "/tradelists_divide.xml");
 
             Start();
 
             Assert.Equal("3", XDocument.Load(dataPath + "/tradelists_divide.xml").Root.Element("ver").Value);
-            TradeInfo trade = Assert.Single(SearchAll());
+            List<TradeInfo> trades = SearchAll();
+            Assert.Equal(2, trades.Count);
+            TradeInfo trade = trades[0];
             Assert.Equal(new DateTime(2022, 5, 10), trade.entryDate);
             Assert.Equal(12.5, trade.pips);
             Assert.Equal(2, trade.lot);
             Assert.Equal(2500, trade.profit);
             Assert.Equal("旧形式", trade.comment);
             Assert.Equal(new[] { "EURJPY" }, trade.tagList);
-            Assert.Equal(2, TradeXMLManager.tradeMaxCount());
+            Assert.Equal(3, TradeXMLManager.tradeMaxCount());
+
+            // 空の区画は新しい空の区画に置き換わる
+            TradeInfo divided = trades[1];
+            Assert.Equal("2", divided.divideCount);
+            Assert.Equal(15, divided.pips);
+            Assert.Equal(new[] { "0", "1", "2", "3" }, XDocument.Load(dataPath + "/tradelists_divide.xml").Descendants("divTradeList").Last().Elements().Select(d => d.Element("id").Value));
+        }
+
+        private static XElement OldEntry(int id, DateTime date, double pips, double lot, double profit)
+        {
+            return new XElement("divTrade", new XElement("id", id), new XElement("date", date), new XElement("pips", pips), new XElement("lot", lot), new XElement("profit", profit));
         }
 
         [Fact]

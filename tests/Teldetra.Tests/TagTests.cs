@@ -103,6 +103,7 @@ namespace Teldetra.Tests
             Assert.Equal(new[] { 1, 2, 3 }, Search("USDJPY", LogicalMark.OR, "EURJPY"));
             Assert.Equal(new[] { 1, 2 }, Search(LogicalMark.LEFTPSIS, "USDJPY", LogicalMark.OR, "EURJPY", LogicalMark.RIGHTPSIS, LogicalMark.NOT, "負け"));
             Assert.Equal(new[] { 2, 4 }, Search(LogicalMark.NOT, "USDJPY"));
+            Assert.Equal(new[] { 1 }, Search("USDJPY", LogicalMark.AND, LogicalMark.NOT, "負け"));
         }
 
         // 条件式を画面と同じく組み立て、メイン画面と同じく渡して検索する

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Xml.Linq;
 using Xunit;
 using ZalveLia.Util;
 using ZalveLia.ViewModel;
@@ -19,6 +20,7 @@ namespace Teldetra.Tests
             var trade = new TradeInfo();
             trade.divideCount = "2";
             TradeScore first = trade.tradeScores[0], second = trade.tradeScores[1];
+            Assert.Equal(1, second.ID);
             first.divEntryDateEdit = new DateTime(2023, 3, 5);
             first.divPipsEdit = "10";
             first.divLotEdit = "1.5";
@@ -39,6 +41,9 @@ namespace Teldetra.Tests
             Assert.False(trade.isAllNoErr);
             Assert.Equal(10, trade.pips);
             Assert.Equal("-", second.divPipsStr);
+
+            // 検索と同じく、空の区画を読み込んでも日付は空のまま
+            Assert.Equal(DateTime.MinValue, new TradeScore(3, DateTime.MinValue, noValue, noValue, noValue).divEntryDate);
         }
 
         [Fact]
@@ -81,6 +86,7 @@ namespace Teldetra.Tests
                 new TradeScore(3),
             };
             TradeXMLManager.addTrade(new TradeInfo(TradeXMLManager.tradeMaxCount(), scores, "メモ", new List<string> { "USDJPY" }));
+            Assert.Equal("true", XDocument.Load(dataPath + "/tradelists_divide.xml").Descendants("divideFlg").Single().Value);
 
             TradeInfo found = Assert.Single(SearchAll());
             Assert.Equal(1, found.ID);
@@ -95,6 +101,8 @@ namespace Teldetra.Tests
 
             // 閲覧から編集して保存（TradeWindowVM と同じく複製を編集する）
             var edit = new TradeInfo(found);
+            edit.tagList.Add("勝ち");
+            Assert.Equal(new[] { "USDJPY" }, found.tagList);
             edit.tradeScores[1].divProfitEdit = "300";
             edit.comment = "変更";
             edit.tagList = new ObservableCollection<string> { "EURJPY", "勝ち" };

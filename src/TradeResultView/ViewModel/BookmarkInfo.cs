@@ -54,6 +54,7 @@ namespace ZalveLia.ViewModel
 
         public BookmarkInfo(DateType p_dateType, DateTime p_dateFrom, DateTime p_dateTo, double p_pipsFrom, double p_pipsTo, double p_lotFrom, double p_lotTo, double p_profitFrom, double p_profitTo)
         {
+            this.DateType   = p_dateType;
             this.dateFrom   = p_dateFrom;
             this.dateTo     = p_dateTo;
             this.pipsFrom   = p_pipsFrom;

@@ -128,9 +128,12 @@ namespace ZalveLia.UControl {
 
         private static void ImageAnotherWindowCommandChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e) {
             ImgPanel control = (ImgPanel)obj;
-            control.ImageObj.MouseDown += (sender, ee) => {
-                control.ImageAnotherWindowCommand.Execute(control.ImageID);
-            };
+            control.ImageObj.MouseDown -= control.ImageObj_MouseDown;
+            control.ImageObj.MouseDown += control.ImageObj_MouseDown;
+        }
+
+        private void ImageObj_MouseDown(object sender, MouseButtonEventArgs e) {
+            ImageAnotherWindowCommand?.Execute(ImageID);
         }
         
         public ImgPanel() {

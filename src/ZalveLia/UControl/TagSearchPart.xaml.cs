@@ -15,7 +15,7 @@ namespace ZalveLia.UControl
                                                                   , new FrameworkPropertyMetadata("グループ名", new PropertyChangedCallback(OnGroupChanged)));
         // TagButtonリスト
         public static readonly DependencyProperty TagButtonListProperty = DependencyProperty.Register("tagButtonList", typeof(ObservableCollection<TagButtonPart>), typeof(TagSearchPart)
-                                                                  , new FrameworkPropertyMetadata(new ObservableCollection<TagButtonPart>(), new PropertyChangedCallback(OnTagButtonListChanged)));
+                                                                  , new FrameworkPropertyMetadata(null, new PropertyChangedCallback(OnTagButtonListChanged)));
 
         public string Group
         {

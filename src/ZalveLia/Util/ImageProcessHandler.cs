@@ -52,9 +52,10 @@ namespace ZalveLia.Util
                             tmpimg = into;
                         }
                         conv = dir + "\\" + im;
-                        File.Copy(conv, into);
+                        File.Copy(conv, into, true);
                     }
                     ps.EnableRaisingEvents = true;
+                    ps.Exited -= new EventHandler(ImgClose);
                     ps.Exited += new EventHandler(ImgClose);
                     ps.StartInfo.Arguments = tmpimg;
                     ps.Start();
@@ -63,7 +64,7 @@ namespace ZalveLia.Util
             }
             catch
             {
-               
+                System.Windows.Forms.MessageBox.Show("エラーが発生しました。", Resources.Caption.err, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
             }
 
         }
@@ -72,6 +73,7 @@ namespace ZalveLia.Util
             if (openflg)
             {
                 ps.Kill();
+                ps.WaitForExit();
                 openflg = false;
                 Clear();
             }

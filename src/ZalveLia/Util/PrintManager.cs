@@ -139,7 +139,7 @@ namespace ZalveLia.Util
                 e.Graphics.DrawString(tagequ, font, blackBrush, new PointF(40, 270));
                 e.Graphics.DrawString("検索結果：" + TotalNum.ToString() + "件", builtFont, blackBrush, new PointF(30, 310));
 
-                e.HasMorePages = true;
+                e.HasMorePages = printTradeList.Count != 0;
                 tlistCount++;
                 return;
             }
@@ -328,6 +328,7 @@ namespace ZalveLia.Util
                         System.Drawing.Image image = System.Drawing.Image.FromStream(fs);
 
                         imgkeisuu = (double)image.Height / (double)image.Width;
+                        image.Dispose();
                     }
 
 
@@ -495,6 +496,7 @@ namespace ZalveLia.Util
                 System.Drawing.Image image = System.Drawing.Image.FromStream(fs);
 
                 imgkeisuu = (double)image.Height / (double)image.Width;
+                image.Dispose();
             }
 
 

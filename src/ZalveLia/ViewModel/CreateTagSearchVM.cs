@@ -132,9 +132,9 @@ namespace ZalveLia.ViewModel
                             }
                             else if (str.Equals(Properties.Resources.NOT))
                             {
-                                if (num == 0)
+                                if (!detectstr.EndsWith("'") && !detectstr.EndsWith(")"))
                                 {
-                                    detectstr += "not";
+                                    detectstr += " not";
                                 }
                                 else
                                 {

@@ -137,7 +137,9 @@ namespace ZalveLia.ViewModel {
                 try {
                     BookmarkWindow window = new BookmarkWindow();
                     window.ShowDialog();
+                } catch (BookmarkWindowOpenException) {
                 } catch (Exception ee) {
+                    System.Windows.Forms.MessageBox.Show("エラーが発生しました。", Caption.err, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
             } else {
                 System.Windows.Forms.MessageBox.Show("この機能はライセンスが必要です。", "警告", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning); ;

@@ -132,7 +132,6 @@ namespace ZalveLia.ViewModel
             {
                 Properties.Settings.Default.imgViewPath = ImgViewAppPath;
                 Properties.Settings.Default.dataPath = SaveDirectory;
-                Properties.Settings.Default.Save();
 
                 string tmppath = Properties.Settings.Default.dataPath + "/tmp";
                 if (!Directory.Exists(tmppath))
@@ -142,6 +141,7 @@ namespace ZalveLia.ViewModel
                 tagXMLManager.checkTradeXMLFile();
                 TradeXMLManager.checkTradeXMLFile();
                 XMLVerUp.Update();
+                Properties.Settings.Default.Save();
                 this.CloseWindow.Invoke();
                 SetLicenseResidual();
             }
@@ -171,7 +171,7 @@ namespace ZalveLia.ViewModel
             catch(Exception e)
             {
                 System.Windows.Forms.MessageBox.Show("エラーが発生しました。", Caption.err, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                this.CloseWindow.Invoke();
+                this.CloseWindow?.Invoke();
             }
         }
     }

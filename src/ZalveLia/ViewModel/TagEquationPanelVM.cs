@@ -116,7 +116,7 @@ namespace ZalveLia.ViewModel
         {
             try
             {
-                if (tagEquationSettingParts.Count() > 1)
+                if (tagEquationSettingParts.Count(x => !x.Equals("")) > 0)
                 {
                     var detectstr = string.Empty;
                     foreach (string str in tagEquationSettingParts)

@@ -174,7 +174,7 @@ namespace ZalveLia.ViewModel
                 inputDialogWindow.DataContext = inputDialogVM;
                 bool? result = inputDialogWindow.ShowDialog();
 
-                if (searchBookmarkTag(tag.Name))
+                if (result == true && searchBookmarkTag(tag.Name))
                 {
                     System.Windows.Forms.MessageBox.Show("お気に入り検索にタグ「" + tag.Name + "」が含まれています。タグを変更できません。", "メッセージ", System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Exclamation);
 
@@ -184,11 +184,11 @@ namespace ZalveLia.ViewModel
                     if (result == true)
                     {
                         ObservableCollection<TagPart> ox = TagListList[idx];
+                        tagXMLManager.setTag(idx, this.GroupList[idx], ox.Select(x => x == tag ? inputDialogVM.Text : x.Name).ToList());
                         tag.Name = inputDialogVM.Text;
                         ox[tmp] = new TagPart(tag.Name, tag.TagDeleteCommanda, tag.TagChangeCommanda);
                         this.TagListList[idx] = new ObservableCollection<TagPart>(ox);
                         this.OnPropertyChanged("TagListList");
-                        tagXMLManager.setTag(idx, this.GroupList[idx], this.TagListList[idx].Select(x => x.Name).ToList());
 
                         TradeXMLManager.ChangeTag(inputDialogVM.TextOld, inputDialogVM.Text);
                     }

@@ -762,11 +762,13 @@ namespace ZalveLia.ViewModel
 
                 try
                 {
-                    if (System.Windows.Forms.Clipboard.GetImage() != null)
+                    System.Drawing.Image clipImage = System.Windows.Forms.Clipboard.GetImage();
+                    if (clipImage != null)
                     {
                         string getPath = $"{tmppath}/{EditTradeInfo.ID}_{IDX}.jpg";
                         File.Delete(getPath);
-                        System.Windows.Forms.Clipboard.GetImage().Save(getPath);
+                        clipImage.Save(getPath);
+                        clipImage.Dispose();
                     }
 
 
@@ -1032,9 +1034,12 @@ namespace ZalveLia.ViewModel
                             EditTradeInfo.tradeScores[id].divPipsEdit = pips.ToString();
                             EditTradeInfo.tradeScores[id].divLotEdit = lot.ToString();
                             EditTradeInfo.tradeScores[id].divProfitEdit = prf.ToString();
+                            isChange = true;
                         }
-
-                        isChange = true;
+                        else
+                        {
+                            MessageBox.Show("データの形式が不適です。コピーできません。", Caption.confirm, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        }
                     }
                     else
                     {
@@ -1170,20 +1175,23 @@ namespace ZalveLia.ViewModel
                         catch (ImgFileException imgFileException)
                         {
                             System.Windows.Forms.MessageBox.Show(imgFileException.Message, Caption.err, MessageBoxButtons.OK, MessageBoxIcon.Error);
-
+                            e.Cancel = true;
                         }
                         catch (TradeXMLException tradeXMLException)
                         {
                             System.Windows.Forms.MessageBox.Show(tradeXMLException.Message, Caption.err, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            e.Cancel = true;
                         }
                         catch (TradeFileException tradeFileException)
                         {
                             System.Windows.Forms.MessageBox.Show(tradeFileException.Message, Caption.err, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            e.Cancel = true;
                         }
                         catch (Exception)
                         {
 
                             System.Windows.Forms.MessageBox.Show("エラーが発生しました。", Caption.err, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            e.Cancel = true;
                         }
 
 
@@ -1220,23 +1228,30 @@ namespace ZalveLia.ViewModel
                         catch (ImgFileException imgFileException)
                         {
                             System.Windows.Forms.MessageBox.Show(imgFileException.Message, Caption.err, MessageBoxButtons.OK, MessageBoxIcon.Error);
-
+                            e.Cancel = true;
                         }
                         catch (TradeXMLException tradeXMLException)
                         {
                             System.Windows.Forms.MessageBox.Show(tradeXMLException.Message, Caption.err, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            e.Cancel = true;
                         }
                         catch (TradeFileException tradeFileException)
                         {
                             System.Windows.Forms.MessageBox.Show(tradeFileException.Message, Caption.err, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            e.Cancel = true;
                         }
                         catch (Exception)
                         {
 
                             System.Windows.Forms.MessageBox.Show("エラーが発生しました。", Caption.err, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                            e.Cancel = true;
                         }
 
 
+                    }
+                    if (e.Cancel)
+                    {
+                        return;
                     }
                     SetLicenseResidual();
 

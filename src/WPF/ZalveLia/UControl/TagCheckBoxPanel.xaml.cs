@@ -21,7 +21,7 @@ namespace ZalveLia.UControl
         {
             get
             {
-                return tagCheckBox.Where(tag => tag.IsChecked == true).Select(tag => tag.ToString()).ToList();
+                return tagCheckBox.Where(tag => tag.IsChecked == true).Select(tag => tag.Content.ToString()).ToList();
             }
         }
 

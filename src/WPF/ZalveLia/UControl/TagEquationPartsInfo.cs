@@ -98,7 +98,7 @@ namespace ZalveLia.UControl
         {
             if (isCursor)
             {
-                arrow = arrowStr;
+                arrow = "".PadRight(Encoding.Unicode.GetByteCount(name)) + arrowStr;
             }
             else
             {

@@ -56,7 +56,7 @@ namespace ZalveLia.ViewModel
                 tradeScores.Add(new TradeScore(score.ID, score.divEntryDate, score.divPips, score.divLot, score.divProfit, this));
             }
             comment = tradeInfo.comment;
-            tagList = tradeInfo.tagList;
+            tagList = new ObservableCollection<string>(tradeInfo.tagList);
             divideCountList = new string[] { "1", "2", "3", "4" };
             divideCount = tradeInfo.divideCount;
             SetDate();
@@ -434,7 +434,7 @@ namespace ZalveLia.ViewModel
                 }
                 else
                 {
-                    tradeScores[i] = new TradeScore(0, DateTime.Today, noval, noval, noval, this);
+                    tradeScores[i] = new TradeScore(i, DateTime.Today, noval, noval, noval, this);
                 }
             }
             SetDate();

@@ -38,7 +38,7 @@ namespace ZalveLia.ViewModel
             this.divEntryDate = p_divEntryDate;
             if (p_divEntryDate.Equals(DateTime.MinValue))
             {
-                this.divEntryDateEdit = DateTime.Now;
+                this.divEntryDateEdit = p_divEntryDate;
                 this.divEntryDateStr = hyphen;
             }
             else
@@ -204,6 +204,7 @@ namespace ZalveLia.ViewModel
                 if (value.Equals(DateTime.MinValue))
                 {
                     this.divEntryDateStr = hyphen;
+                    this.divEntryDate = value;
                 }
                 else
                 {

@@ -560,7 +560,7 @@ namespace ZalveLia.ViewModel
                             //リストの最小日付を取得
                             //リストの通貨ペアを取得
                             //リストの累計を取得
-                            SetSummary(ImportTradeScoreTmp);
+                            SetSummary(new ObservableCollection<ImportTradeScore>(ImportTradeScoreTmp.Where(x => x.isValidTrade).ToList()));
                             //リストの数が4に達するまで空のリストをつくる
                             while (ImportTradeScoreTmp.Count < 4)
                             {
@@ -791,8 +791,8 @@ namespace ZalveLia.ViewModel
                     }
                     TradeInfo ti = new TradeInfo(TradeXMLManager.tradeMaxCount(), tscore, "", new List<string> { tradeInfo.Pair });
                     TradeXMLManager.addTrade(ti);
-                    CloseWindow();
                 }
+                CloseWindow();
                 System.Windows.Forms.MessageBox.Show(String.Format("{0} 件のトレードを保存しました。", ImportTradeInfoList.Count()), Caption.confirm, MessageBoxButtons.OK, MessageBoxIcon.Information);
 
                 ViewModelBase.SetLicenseResidual();
