@@ -416,7 +416,6 @@ namespace ZalveLia.Util
             {
 
                 string equation = string.Empty;
-                int i = 0;
                 foreach (var s in tagEquationList)
                 {
                     if (s == LogicalMark.AND)
@@ -444,7 +443,6 @@ namespace ZalveLia.Util
                     }
                     else
                         equation = equation + "(1=2)";
-                    i++;
                 }
 
                 DataTable dt = new DataTable();
@@ -540,16 +538,10 @@ namespace ZalveLia.Util
                     {
                         if (!pair.Equals(""))
                         {
-                            var selectTrades = trades.Where(
-                                y => ScoreCheck(
-                                    datefrom, datefrom,
-                                    pips, pips,
-                                    lot, lot,
-                                    profit, profit,
-                                    y
-                                )
+                            var selectTrades = selectFilterdTrades.Where(
+                                t => TagCheck(t, new List<string>() { pair })
                                 ).ToList();
-                            if (selectFilterdTrades.Where(t => TagCheck(t, new List<string>() { pair })).Count() > 0)
+                            if (selectTrades.Count > 0)
                             {
                                 return true;
                             }

@@ -117,7 +117,6 @@ namespace ZalveLia.ViewModel
                 if (TagEquationPartsInfoList.Count() > 1)
                 {
                     var detectstr = string.Empty;
-                    var num = 0;
                     foreach (string str in TagEquationPartsInfoList)
                     {
                         if (!str.Equals(""))
@@ -153,7 +152,6 @@ namespace ZalveLia.ViewModel
                             {
                                 detectstr += "'USDJPY'='" + str.Replace("'", "''") + "'";
                             }
-                            num++;
                         }
                     }
                     var dt = new DataTable();

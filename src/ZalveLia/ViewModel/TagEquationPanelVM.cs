@@ -116,7 +116,7 @@ namespace ZalveLia.ViewModel
         {
             try
             {
-                if (tagEquationSettingParts.Count(x => !x.Equals("")) > 0)
+                if (tagEquationSettingParts.Any(x => !x.Equals("")))
                 {
                     var detectstr = string.Empty;
                     foreach (string str in tagEquationSettingParts)
