@@ -413,7 +413,7 @@ namespace ZalveLia.UControl
                 "OpenTagSettingWindowParam",
                 typeof(string),
                 typeof(BookmarkSearchCondition),
-                new PropertyMetadata(null, new PropertyChangedCallback(OpanTagSettingWindowParamChanged)));
+                new PropertyMetadata(null, new PropertyChangedCallback(OpenTagSettingWindowParamChanged)));
 
         public string OpenTagSettingWindowParam
         {
@@ -421,7 +421,7 @@ namespace ZalveLia.UControl
             set { SetValue(OpenTagSettingWindowParamProperty, value); }
         }
 
-        private static void OpanTagSettingWindowParamChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
+        private static void OpenTagSettingWindowParamChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
             BookmarkSearchCondition win = (BookmarkSearchCondition)obj;
             win.TagSettingButton.CommandParameter = int.Parse(win.OpenTagSettingWindowParam);

@@ -174,11 +174,11 @@ namespace ZalveLia.UControl {
 
         Point _start;
         bool isMouseLeftButtonDown;
-        Point MouseDonwStartPoint = new Point(0,0);
+        Point MouseDownStartPoint = new Point(0,0);
         Point MouseCurrentPoint = new Point(0, 0);
 
         private void MyGrid_MouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
-            MouseDonwStartPoint = e.GetPosition(MyScrollViewer);
+            MouseDownStartPoint = e.GetPosition(MyScrollViewer);
             isMouseLeftButtonDown = true;
         }
 
@@ -195,14 +195,14 @@ namespace ZalveLia.UControl {
 
             MouseCurrentPoint = e.GetPosition(MyScrollViewer);
 
-            double moveX = MouseCurrentPoint.X - MouseDonwStartPoint.X;
-            double moveY = MouseCurrentPoint.Y - MouseDonwStartPoint.Y;
+            double moveX = MouseCurrentPoint.X - MouseDownStartPoint.X;
+            double moveY = MouseCurrentPoint.Y - MouseDownStartPoint.Y;
             
             Matrix m = ((MatrixTransform)this.ImageObj.RenderTransform).Matrix;
             m.Translate(moveX, moveY);
 
             this.ImageObj.RenderTransform = new MatrixTransform(m);
-            MouseDonwStartPoint = MouseCurrentPoint;
+            MouseDownStartPoint = MouseCurrentPoint;
         }
         private double zoomLevel = 1.0;
         private void MyGrid_MouseWheel(object sender, MouseWheelEventArgs e) {

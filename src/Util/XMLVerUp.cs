@@ -35,7 +35,7 @@ namespace ZalveLia.Util
                         foreach (var oldDTL in oldTrade.Element("divTradeList").Elements())
                         {
                             int dTLId = oldDTL.ElementsBeforeSelf().Count();
-                            var newDTLslm = new XElement("divTrade",
+                            var noDataDTLElm = new XElement("divTrade",
                                 new XElement("id", dTLId),
                                 new XElement("date", DateTime.MinValue),
                                 new XElement("pips", noVal),
@@ -49,7 +49,7 @@ namespace ZalveLia.Util
                                 &&
                                 oldDTL.Element("profit").Value.Equals(noVal))
                             {
-                                DTLElm = newDTLslm;
+                                DTLElm = noDataDTLElm;
                             }
                             else
                             {

@@ -107,19 +107,19 @@ namespace ZalveLia.Util
             {
                 XDocument xdoc = XDocument.Load(XMLpath);
 
-                List<string> rrr = new List<string>();
+                List<string> tagList = new List<string>();
 
                 var one = xdoc.Element("taglist").Elements().Where(s => s.Attribute("id").Value == id.ToString()).Elements();
 
 
                 foreach (XElement e in one)
                 {
-                    rrr.Add(e.Value);
+                    tagList.Add(e.Value);
                 }
 
                 xdoc.Save(XMLpath);
 
-                return rrr;
+                return tagList;
             }
             catch (XmlException xe)
             {
@@ -176,14 +176,14 @@ namespace ZalveLia.Util
         //9列のタグ名のコレクションを返す
         public static ObservableCollection<string> getGroupList()
         {
-            ObservableCollection<string> collectionss = new ObservableCollection<string>();
+            ObservableCollection<string> groupList = new ObservableCollection<string>();
 
             for (int i = 0; i <= 8; i++)
             {
-                collectionss.Add(getGroup(i));
+                groupList.Add(getGroup(i));
             }
 
-            return collectionss;
+            return groupList;
         }
 
     }

@@ -172,9 +172,9 @@ namespace ZalveLia.ViewModel
                 }
                 var tagSearchModwinVM = new CreateTagSearchVM(tmpTag);
                 tagSearchModWin.DataContext = tagSearchModwinVM;
-                var resulActivetwin = tagSearchModWin.ShowDialog();
+                var dialogResult = tagSearchModWin.ShowDialog();
 
-                if (resulActivetwin == true)
+                if (dialogResult == true)
                 {
                     BookmarkInfoList[param].TagList = ((CreateTagSearchVM)tagSearchModWin.DataContext).TagEquationPartsInfoList;
                 }

@@ -644,7 +644,7 @@ namespace ZalveLia.ViewModel
         /// <summary>
         /// 分割用記録リストの付加情報を作成
         /// </summary>
-        private void SetSummary(ObservableCollection<ImportTradeScore> ImportTradeScoreTmpTmp)
+        private void SetSummary(ObservableCollection<ImportTradeScore> tradeScores)
         {
             int cnt = 0;
             int id = idMax;
@@ -655,7 +655,7 @@ namespace ZalveLia.ViewModel
             double profit = 0;
             bool valid = true;
 
-            foreach (ImportTradeScore it in ImportTradeScoreTmpTmp)
+            foreach (ImportTradeScore it in tradeScores)
             {
                 if (it.isValidTrade)
                 {
@@ -724,15 +724,15 @@ namespace ZalveLia.ViewModel
 
                 ObservableCollection<ImportTradeScore> TradeScoreTmpList = new ObservableCollection<ImportTradeScore>(ImportTradeScoreTmp.Where(x => x.IsEnabled));
 
-                ObservableCollection<ImportTradeScore> ImportTradeScoreTmpTmp = new ObservableCollection<ImportTradeScore>();
-                SetSummary(new ObservableCollection<ImportTradeScore>(ImportTradeScoreTmpTmp.Where(x => x.isValidTrade).ToList()));
-                while (ImportTradeScoreTmpTmp.Count < 4)
+                ObservableCollection<ImportTradeScore> blankTradeScores = new ObservableCollection<ImportTradeScore>();
+                SetSummary(new ObservableCollection<ImportTradeScore>(blankTradeScores.Where(x => x.isValidTrade).ToList()));
+                while (blankTradeScores.Count < 4)
                 {
                     ImportTradeScore t = new ImportTradeScore();
-                    ImportTradeScoreTmpTmp.Add(t);
+                    blankTradeScores.Add(t);
                 }
 
-                ImportTradeScoreTmp = new ObservableCollection<ImportTradeScore>(ImportTradeScoreTmpTmp.OrderBy(x => x.ID).ToList());
+                ImportTradeScoreTmp = new ObservableCollection<ImportTradeScore>(blankTradeScores.OrderBy(x => x.ID).ToList());
                 OnPropertyChanged("ImportTradeScoreTmp");
 
                 foreach (ImportTradeScore tinfo in TradeScoreTmpList)

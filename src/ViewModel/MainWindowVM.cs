@@ -264,15 +264,15 @@ namespace ZalveLia.ViewModel {
             try {
 
                 //タグの分割文字をスペース"引用符" "に変更
-                string TagSearedByCommaString = string.Empty;
+                string TagSeparatedBySpaceString = string.Empty;
                 foreach (TagEquationPartsInfo k in TagEquationPartsInfoList) {
-                    TagSearedByCommaString += k.name;
-                    TagSearedByCommaString += " ";
+                    TagSeparatedBySpaceString += k.name;
+                    TagSeparatedBySpaceString += " ";
                 }
 
                 //条件・収支ヘッダ部
                 clip += "タグ条件式" + "\t";
-                clip += TagSearedByCommaString + "\t" + "\r\n";
+                clip += TagSeparatedBySpaceString + "\t" + "\r\n";
                 clip += "日付" + "\t";
                 clip += dateFrom.ToString("yyyy/MM/dd") + "\t";
                 clip += "～" + "\t" + dateTo.ToString("yyyy/MM/dd") + "\r\n";
@@ -384,7 +384,7 @@ namespace ZalveLia.ViewModel {
         /// <summary>
         /// 設定ウインドウを開く
         /// </summary>
-        public void OpenSetteingWindow() {
+        public void OpenSettingWindow() {
             SettingWindowVM vm = new SettingWindowVM();
             SettingWindow window = new SettingWindow();
             vm.CloseWindow = () => window.Close();
@@ -499,7 +499,7 @@ namespace ZalveLia.ViewModel {
                 BookmarkWindowCommand = new DelegateCommand(OpenBookmarkWindow, null);/* お気に入りウィンドウ */
                 TradeWindowCommand = new DelegateCommand(OpenTradeWindow, null);/* トレードウィンドウ */
                 TagManagerWindowCommand = new DelegateCommand(OpenTagManagerWindow, null);/* タグマネージャウィンドウ */
-                OpenSettingWindowCommand = new DelegateCommand(OpenSetteingWindow, null);/* 設定ウインドウ */
+                OpenSettingWindowCommand = new DelegateCommand(OpenSettingWindow, null);/* 設定ウインドウ */
                 OpenLicenseInputCommand = new DelegateCommand(OpenLicenseInputWindow, null);/* ライセンス入力ウインドウ */
                 TagConditionWindowCommand = new DelegateCommand(OpenTagConditionWindow, null);/* タグ条件検索ウインドウ */
                 ImportWindowCommand = new DelegateCommand(OpenImportWindow, null);/* CSVからインポート */
@@ -532,15 +532,15 @@ namespace ZalveLia.ViewModel {
                         var bookmarkList = xml.Element("bookmarklist").Elements(); //ブックマークリストの要素を取得
 
                         var bookmarkElem = bookmarkList.Where(s => s.Attribute("id").Value == 1.ToString()); //IDが1のお気に入りを検索
-                        XElement OA = bookmarkElem.FirstOrDefault(); //該当する要素が複数ある場合は、おそらくファイルの編集ミスです。その場合最初の要素を使用します。
+                        XElement bookmark = bookmarkElem.FirstOrDefault(); //該当する要素が複数ある場合は、おそらくファイルの編集ミスです。その場合最初の要素を使用します。
 
 
                         BookmarkInfo bi = new BookmarkInfo(
-                        OA.Element("datePeriod").Value, OA.Element("dateFrom").Value, OA.Element("dateTo").Value,
-                        OA.Element("pipsFrom").Value, OA.Element("pipsTo").Value,
-                        OA.Element("lotFrom").Value, OA.Element("lotTo").Value,
-                        OA.Element("profitFrom").Value, OA.Element("profitTo").Value,
-                        OA.Element("tageqList").Elements().Select(s => s.Value).ToList());
+                        bookmark.Element("datePeriod").Value, bookmark.Element("dateFrom").Value, bookmark.Element("dateTo").Value,
+                        bookmark.Element("pipsFrom").Value, bookmark.Element("pipsTo").Value,
+                        bookmark.Element("lotFrom").Value, bookmark.Element("lotTo").Value,
+                        bookmark.Element("profitFrom").Value, bookmark.Element("profitTo").Value,
+                        bookmark.Element("tageqList").Elements().Select(s => s.Value).ToList());
                         if (bi.DateType.Equals(DateType.LASTWEEK)) {
                             dateFrom = DateTime.Today.AddDays(-7 - (double)DateTime.Today.DayOfWeek);
                             dateTo = DateTime.Today.AddDays(-1 - (double)DateTime.Today.DayOfWeek);

@@ -108,7 +108,7 @@ namespace ZalveLia.ViewModel
             }
         }
 
-        public void OpenFolderDialob()
+        public void OpenFolderDialog()
         {
             //FolderBrowserDialogクラスのインスタンスを作成
             System.Windows.Forms.FolderBrowserDialog fbd = new System.Windows.Forms.FolderBrowserDialog();
@@ -197,7 +197,7 @@ namespace ZalveLia.ViewModel
         }
         public override void Execute(object parameter)
         {
-            this.settingWindowVM.OpenFolderDialob();
+            this.settingWindowVM.OpenFolderDialog();
         }
     }
 }

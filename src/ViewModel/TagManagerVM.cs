@@ -166,7 +166,7 @@ namespace ZalveLia.ViewModel
         {
             try
             {
-                int tmp = TagListList[idx].IndexOf(tag);
+                int tagIndex = TagListList[idx].IndexOf(tag);
 
 
                 InputDialogVM inputDialogVM = new InputDialogVM(inputMode.tagChange, tag.Name);
@@ -183,11 +183,11 @@ namespace ZalveLia.ViewModel
                 {
                     if (result == true)
                     {
-                        ObservableCollection<TagPart> ox = TagListList[idx];
-                        tagXMLManager.setTag(idx, this.GroupList[idx], ox.Select(x => x == tag ? inputDialogVM.Text : x.Name).ToList());
+                        ObservableCollection<TagPart> tagParts = TagListList[idx];
+                        tagXMLManager.setTag(idx, this.GroupList[idx], tagParts.Select(x => x == tag ? inputDialogVM.Text : x.Name).ToList());
                         tag.Name = inputDialogVM.Text;
-                        ox[tmp] = new TagPart(tag.Name, tag.TagDeleteCommanda, tag.TagChangeCommanda);
-                        this.TagListList[idx] = new ObservableCollection<TagPart>(ox);
+                        tagParts[tagIndex] = new TagPart(tag.Name, tag.TagDeleteCommanda, tag.TagChangeCommanda);
+                        this.TagListList[idx] = new ObservableCollection<TagPart>(tagParts);
                         this.OnPropertyChanged("TagListList");
 
                         TradeXMLManager.ChangeTag(inputDialogVM.TextOld, inputDialogVM.Text);
@@ -239,7 +239,7 @@ namespace ZalveLia.ViewModel
             {
                 this.BigListBoxHeight = new System.Windows.GridLength(16, System.Windows.GridUnitType.Star);
                 this.GroupList = new ObservableCollection<string>();
-                ObservableCollection<TagPart>[] gtp = new ObservableCollection<TagPart>[9];
+                ObservableCollection<TagPart>[] groupTagParts = new ObservableCollection<TagPart>[9];
 
 
                 for (int i = 0; i < 9; i++)
@@ -251,19 +251,19 @@ namespace ZalveLia.ViewModel
                     this.GroupList.Add(tagXMLManager.getGroup(i));
 
                     // タグリスト TagListList
-                    List<string> tmp = tagXMLManager.getTag(i);
-                    ObservableCollection<TagPart> gpt = new ObservableCollection<TagPart>();
+                    List<string> tags = tagXMLManager.getTag(i);
+                    ObservableCollection<TagPart> tagParts = new ObservableCollection<TagPart>();
 
-                    foreach (string tg in tmp)
+                    foreach (string tg in tags)
                     {
                         this.TagDeleteCommand = new TagDeleteCommand(this, i);
                         this.TagChangeCommand = new TagChangeCommand(this, i);
 
-                        gpt.Add(new TagPart(tg, this.TagDeleteCommand, this.TagChangeCommand));
+                        tagParts.Add(new TagPart(tg, this.TagDeleteCommand, this.TagChangeCommand));
                     }
-                    gtp[i] = gpt;
+                    groupTagParts[i] = tagParts;
                 }
-                this.TagListList = gtp;
+                this.TagListList = groupTagParts;
 
                 this.OpenHelpCommand = new DelegateCommand(this.OpenHelp);
             }

@@ -149,13 +149,13 @@ namespace ZalveLia.ViewModel
                 OnPropertyChanged("EditTradeInfo");
             }
         }
-        private ObservableCollection<BitmapImage> _imageSouceList;
+        private ObservableCollection<BitmapImage> _imageSourceList;
         public ObservableCollection<BitmapImage> ImageSourceList
         {
-            get { return _imageSouceList; }
+            get { return _imageSourceList; }
             set
             { 
-                _imageSouceList = value;
+                _imageSourceList = value;
                 OnPropertyChanged("ImageSourceList");
             }
         }
@@ -848,7 +848,7 @@ namespace ZalveLia.ViewModel
         }
 
 
-        public void OpenImageAnotherWIndow(int IDX)
+        public void OpenImageAnotherWindow(int IDX)
         {
             // 設定した画像ビューアーで、このトレードの保存済み画像を開く
             var imglist = new DirectoryInfo(datapath).GetFiles($"{EditTradeInfo.ID}_*.jpg").Select(f => f.Name).ToList();
@@ -1311,7 +1311,7 @@ namespace ZalveLia.ViewModel
                 TradeInfoResetCommand = new DelegateCommand(TradeInfoReset);
                 PrintTradeCommand = new DelegateCommand(PrintTrade);
                 ImageClipBoardCommand = new DelegateCommand<int>(PasteImageClipboard);
-                ImageAnotherWindowCommand = new DelegateCommand<int>(OpenImageAnotherWIndow);
+                ImageAnotherWindowCommand = new DelegateCommand<int>(OpenImageAnotherWindow);
                 ImageDeleteCommand = new DelegateCommand<int>(DeleteImage);
                 ImageUploadCommand = new DelegateCommand<int>(PasteImageUpload);
                 OpenManualPageCommand = new DelegateCommand(OpenManual);
