@@ -110,8 +110,6 @@ namespace ZalveLia
             tagXMLManager.setTag(0, "通貨ペア", tagCurrency);
             tagXMLManager.setTag(1, "group1", tagMain);
 
-            double LossValue = double.Parse(ZalveLia.Resources.LogicalMark.NO_VALUE);
-
             string explanation1 = "相場環境：D1上昇トレンドだが、188.6のラインで停滞、H4レンジ形成後、下にブレイク。売り目線。\n" +
                 "H1戻り売りでエントリー。186.6がレジスタンス。\n" +
                 "下位足：M15の三尊形成。\n" +

@@ -91,7 +91,6 @@ namespace ZalveLia.UControl
             {
                 arrow = "";
             }
-            textColor = textColor;
         }
 
         public void ChangeCursor(bool isCursor)

@@ -327,7 +327,7 @@ namespace ZalveLia.Util
                     {
                         System.Drawing.Image image = System.Drawing.Image.FromStream(fs);
 
-                        imgkeisuu = (double)image.Height / (double)image.Width;
+                        imgkeisuu = (double)image.Height / image.Width;
                         image.Dispose();
                     }
 
@@ -339,7 +339,7 @@ namespace ZalveLia.Util
                     int calheight = (int)(imgkeisuu * width);
                     int calwidth = (int)(height / imgkeisuu);
 
-                    if (imgkeisuu < (double)height / (double)width)
+                    if (imgkeisuu < (double)height / width)
                     {
                         //横幅のみ
                         myrec = new RectangleF(imgsidegap, 750, width, calheight);
@@ -429,7 +429,7 @@ namespace ZalveLia.Util
             {
                 int imgy = imggap;
 
-                int count = 0; ;
+                int count = 0;
 
                 foreach (string one in imglist)
                 {
@@ -495,7 +495,7 @@ namespace ZalveLia.Util
             {
                 System.Drawing.Image image = System.Drawing.Image.FromStream(fs);
 
-                imgkeisuu = (double)image.Height / (double)image.Width;
+                imgkeisuu = (double)image.Height / image.Width;
                 image.Dispose();
             }
 
@@ -507,7 +507,7 @@ namespace ZalveLia.Util
             int calheight = (int)(imgkeisuu * width);
             int calwidth = (int)(height / imgkeisuu);
 
-            if (imgkeisuu < (double)height / (double)width)
+            if (imgkeisuu < (double)height / width)
             {
                 //横幅のみ
                 myrec = new RectangleF(imgsidegap, imgy, width, calheight);

@@ -37,7 +37,7 @@ namespace ZalveLia.Util
         {
             try
             {
-                return Convert.ToInt32(XDocument.Load(dividePath).Element("root")?.Element("tradelist")?.Elements()?.LastOrDefault()?.Element("id")?.Value ?? null)+1;
+                return Convert.ToInt32(XDocument.Load(dividePath).Element("root")?.Element("tradelist")?.Elements()?.LastOrDefault()?.Element("id")?.Value)+1;
             }
             catch (XmlException)
             {
@@ -157,8 +157,7 @@ namespace ZalveLia.Util
             try
             {
                 XDocument root = XDocument.Load(dividePath);
-                string noVal = LogicalMark.NO_VALUE;
-                int? maxId = tradeMaxCount();
+                int maxId = tradeMaxCount();
                 XElement tagTagList = new XElement("taglist");   
                 foreach (string tag in tinfo.tagList)
                 {
@@ -224,7 +223,6 @@ namespace ZalveLia.Util
             try
             {
                 XDocument root = XDocument.Load(dividePath);
-                string noVal = LogicalMark.NO_VALUE;
                 XElement tagTagList = new XElement("taglist");
                 foreach (string tag in tinfo.tagList)
                 {
@@ -254,7 +252,7 @@ namespace ZalveLia.Util
                         }
                         else
                         {
-                            divTradeElm = divTradeElm = getNoDataDivTrade(i);
+                            divTradeElm = getNoDataDivTrade(i);
                         }
                         divTradeArray.Add(divTradeElm);
                     }
@@ -469,7 +467,6 @@ namespace ZalveLia.Util
             try
             {
                 List<XElement> trades = XDocument.Load(dividePath).Element("root").Element("tradelist").Elements().ToList();
-                var tradeinfos = new List<TradeInfo>();
                 var selectTrades = trades.Where(x => ScoreCheck(dateFrom, dateTo, pipsFrom, pipsTo, lotFrom, lotTo, profitFrom, profitTo, x)).ToList().Where(x => TagCheck(x, taglist)).ToList();
                 List<TradeInfo> tinfos = new List<TradeInfo>();
                 foreach (XElement selectTrade in selectTrades)

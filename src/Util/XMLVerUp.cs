@@ -93,7 +93,7 @@ namespace ZalveLia.Util
                     var oldTradeProfit = oldTrade.Element("profit").Value;
                     var newDTLElm = new XElement("divTradeList", newDTL);
                     var newTradeListElm = new XElement("trade",
-                        new XElement("id", oldTrade.Element("id").Value.ToString()),
+                        new XElement("id", oldTrade.Element("id").Value),
                         new XElement("date", oldTradeDate),
                         new XElement("comment", oldTrade.Element("comment").Value),
                         new XElement("pips", oldTradePips),

@@ -176,7 +176,7 @@ namespace ZalveLia.ViewModel
 
                 if (dialogResult == true)
                 {
-                    BookmarkInfoList[param].TagList = ((CreateTagSearchVM)tagSearchModWin.DataContext).TagEquationPartsInfoList;
+                    BookmarkInfoList[param].TagList = tagSearchModwinVM.TagEquationPartsInfoList;
                 }
             }
             catch (CreateTagSearchOpenException e)

@@ -119,8 +119,7 @@ namespace ZalveLia.ViewModel
             if (fbd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 //OKボタンがクリックされたとき、選択されたディレクトリを保存先にする
-                string selectedPath = fbd.SelectedPath;
-                this.SaveDirectory = selectedPath;
+                this.SaveDirectory = fbd.SelectedPath;
             }
         }
 

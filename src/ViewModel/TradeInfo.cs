@@ -92,7 +92,6 @@ namespace ZalveLia.ViewModel
         //新規記録用コンストラクタ
         public TradeInfo()
         {
-            double noval = double.Parse(LogicalMark.NO_VALUE);
             ID = 0;
             TradeScore firstScore = new TradeScore(0, DateTime.Today, noval, noval, noval, null);
             tradeScores = new ObservableCollection<TradeScore>() { firstScore, new TradeScore(1), new TradeScore(2), new TradeScore(3) };

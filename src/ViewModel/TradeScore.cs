@@ -94,7 +94,6 @@ namespace ZalveLia.ViewModel
 
         public TradeScore(int id)
         {
-            double noval = double.Parse(LogicalMark.NO_VALUE);
             ID = id;
             divEntryDateEdit = DateTime.Now;
             divPipsEdit = string.Empty;

@@ -1334,8 +1334,7 @@ namespace ZalveLia.ViewModel
                     ImageSourceList = new ObservableCollection<BitmapImage>();
                     for (int i = 0; i < 10; i++)
                     {
-                        BitmapImage bm = null;
-                        ImageSourceList.Add(bm);
+                        ImageSourceList.Add(null);
                     }
 
                 }
