@@ -171,15 +171,15 @@ namespace ZalveLia
 
             String tag = (String)value;
 
-            List<string> tag1 = MainWindowVM.SelectedStrongTagIndexRed != 0 ? tagXMLManager.getTag(MainWindowVM.SelectedStrongTagIndexRed - 1) : new List<string>() { "" };
-            List<string> tag2 = MainWindowVM.SelectedStrongTagIndexBlue != 0 ? tagXMLManager.getTag(MainWindowVM.SelectedStrongTagIndexBlue - 1) : new List<string>() { "" };
+            List<string> redTags = MainWindowVM.SelectedStrongTagIndexRed != 0 ? tagXMLManager.getTag(MainWindowVM.SelectedStrongTagIndexRed - 1) : new List<string>() { "" };
+            List<string> blueTags = MainWindowVM.SelectedStrongTagIndexBlue != 0 ? tagXMLManager.getTag(MainWindowVM.SelectedStrongTagIndexBlue - 1) : new List<string>() { "" };
 
             // タグごとに色分け
-            if (tag1.Contains(tag))
+            if (redTags.Contains(tag))
             {
                 return new SolidColorBrush(System.Windows.Media.Colors.Red);
             }
-            else if (tag2.Contains(tag))
+            else if (blueTags.Contains(tag))
             {
                 return new SolidColorBrush(System.Windows.Media.Colors.Blue);
             }
