@@ -161,7 +161,7 @@ namespace ZalveLia.ViewModel
             try
             {
                 var indiv = BookmarkInfoList[param];
-                List<string> tmpTag = indiv.TagList.ToList<string>();
+                List<string> tmpTag = indiv.TagList.ToList();
                 if (tmpTag != null && tmpTag.Count == 0)
                 {
                     tmpTag.Add("");
@@ -393,7 +393,7 @@ namespace ZalveLia.ViewModel
                             bookmarks.Element("profitFrom").Value,
                             bookmarks.Element("profitTo").Value,
                                 bookmarks.Element("tageqList").Elements()
-                                .Select(s => s.Value).ToList<string>()
+                                .Select(s => s.Value).ToList()
                         );
                     BookmarkInfoList.Add(bookmarkInfo);
                     IsEditBookmarkList.Add(false);

@@ -301,7 +301,7 @@ namespace ZalveLia.ViewModel
                                 double lot = 0;
                                 double profit = 0;
                                 string[] aryData = streamReader.ReadLine().Split(',');
-                                if (aryData.Count<string>() == 7)
+                                if (aryData.Count() == 7)
                                 {
                                     string tradePair = "";
                                     if (DateTime.TryParse(aryData[2], out from) && DateTime.TryParse(aryData[3], out to))
