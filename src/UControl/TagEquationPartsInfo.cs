@@ -83,14 +83,7 @@ namespace ZalveLia.UControl
                 textColor = "black";
             }
             // カーソルの矢印を作っておく
-            if (isCursor)
-            {
-                arrow = "".PadRight(Encoding.Unicode.GetByteCount(name)) + arrowStr;
-            }
-            else
-            {
-                arrow = "";
-            }
+            ChangeCursor(isCursor);
         }
 
         public void ChangeCursor(bool isCursor)
